@@ -115,8 +115,8 @@ namespace CatalogManagement.ViewModel
             var path = HttpContext.Current.Server.MapPath("~");
             // Resource files sit beside the web application folder, in its parent directory, not
             // inside it.
-            path = Directory.GetParent(path).FullName;
-            path = Path.Combine(path, "PartCatalog\\_PartCatalogResources\\Suppliers", fileName);
+            path = Directory.GetParent(path.TrimEnd('/', '\\')).FullName;
+            path = Path.Combine(path, "PartCatalog", "_PartCatalogResources", "Suppliers", fileName);
             // Returns null rather than throwing when the file is missing; callers treat null as an
             // empty list.
             if (File.Exists(path))
@@ -129,8 +129,8 @@ namespace CatalogManagement.ViewModel
         public static string ReadAllText(string fileName)
         {
             var path = HttpContext.Current.Server.MapPath("~");
-            path = Directory.GetParent(path).FullName;
-            path = Path.Combine(path, "PartCatalog\\_PartCatalogResources\\Suppliers", fileName);
+            path = Directory.GetParent(path.TrimEnd('/', '\\')).FullName;
+            path = Path.Combine(path, "PartCatalog", "_PartCatalogResources", "Suppliers", fileName);
             if (File.Exists(path))
             {
                 return File.ReadAllText(path);

@@ -1,0 +1,1 @@
+<%@ Application Inherits="CatalogManagement.MvcApplication" Language="C#" %>
