@@ -117,7 +117,7 @@ namespace CatalogManagement.ViewModel
 
                 IniParser.Model.IniData parsedData = parser.Parse(IniDataStr);
 
-                ConnectionString = parsedData["DatabaseLinks"]["ConnectionString"];
+                ConnectionString = parsedData["DatabaseLinks"]["ConnectionString"] ?? String.Empty;
 
                 // Get table mapping
                 var mappedSections = parsedData.Sections.Where(s => s.SectionName.Contains("FieldMap"));
@@ -141,7 +141,7 @@ namespace CatalogManagement.ViewModel
                             // The value is whatever follows the first '=', and anything after a
                             // second '=' is dropped. A duplicate field name throws, because
                             // Dictionary.Add rejects repeated keys.
-                            this.FieldMapping.Add(fieldName.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries)[1], parameterName.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries)[1]);
+                            this.FieldMapping.Add(fieldName.Split(new string[] { "=" }, StringSplitOptions.None)[1], parameterName.Split(new string[] { "=" }, StringSplitOptions.None)[1]);
                         }
                     }
                 }

@@ -77,6 +77,11 @@ namespace CatalogManagement.Tests
             var withoutSeparator = new SupplierFileInfo();
             withoutSeparator.InitByIniDataStr("[DatabaseLinks]\nConnectionString=Data Source=a.mdb\n");
             Assert.Null(withoutSeparator.ConnectionStringWithoutPath);
+
+            var withoutConnectionString = new SupplierFileInfo();
+            withoutConnectionString.InitByIniDataStr("[DatabaseLinks]\nDatabasePathRelative=a.mdb\n[CapsFieldMap]\nOptions=FieldName=|ParameterName=Value\n");
+            Assert.Equal(string.Empty, withoutConnectionString.ConnectionString);
+            Assert.Equal("Value", withoutConnectionString.FieldMapping[string.Empty]);
         }
 
         [Fact]
