@@ -82,7 +82,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J1_AdminGetsAFormPerSupplier_ViewerTheSameRowsReadOnly()
+        public void AdminGetsAFormPerSupplier_ViewerTheSameRowsReadOnly()
         {
             var viewer = site.FirstViewerPage;
             Assert.DoesNotContain("<form", viewer);
@@ -98,7 +98,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J2_SavesActiveFlagAndInterval_AndRefusesAnEmptyInterval()
+        public void SavesActiveFlagAndInterval_AndRefusesAnEmptyInterval()
         {
             const string newark = "2DD1EAEE-0262-4104-B079-B200C89BD5C3";
             Saved(newark, "Newark", "IsActive", "true", "IntervalValue", "43200");
@@ -111,7 +111,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J3_Allied_SavesTheUserName_AndNeverShowsThePassword()
+        public void Allied_SavesTheUserName_AndNeverShowsThePassword()
         {
             Saved("2818FB63-DF21-49E4-AC38-76D7152D7085", "Allied", "IntervalValue", "60", "UserName", "allied-user", "Password", "");
             var row = Row("Allied");
@@ -120,7 +120,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J4_Arrow_SavesCredentialsAndRegion()
+        public void Arrow_SavesCredentialsAndRegion()
         {
             Saved("F44A044B-3770-459F-88CD-FEB99195D6A5", "Arrow", "IntervalValue", "60", "UserName", "arrow-user", "Password", "p", "Region", "na");
             Assert.Contains("value=\"arrow-user\"", Row("Arrow"));
@@ -128,7 +128,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J5_DigiKey_SavesLanguageAndRegionFromItsFiles()
+        public void DigiKey_SavesLanguageAndRegionFromItsFiles()
         {
             Saved("69243EF3-6997-4755-A7BA-0B2366F5CC1E", "Digi-Key", "IntervalValue", "60", "UserName", "dk", "Password", "p", "Language", "fr", "Region", "GB");
             var row = Row("Digi-Key");
@@ -138,7 +138,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J6_FarnellAndNewark_EachOfferOnlyTheirOwnLocales()
+        public void FarnellAndNewark_EachOfferOnlyTheirOwnLocales()
         {
             Saved("E55DCCBE-1A76-40AE-8057-22769B2A03C0", "Farnell", "IntervalValue", "60", "UserName", "fa", "Password", "p", "LocaleCode", "de.farnell.com");
             var farnell = Row("Farnell");
@@ -149,7 +149,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J7_Mouser_SavesRegionLanguageAndCurrency_WithTheRegionsChoices()
+        public void Mouser_SavesRegionLanguageAndCurrency_WithTheRegionsChoices()
         {
             Saved("9885957C-8CC2-4842-95C7-A72FF537119A", "Mouser", "IntervalValue", "7200", "UserName", "mo", "Password", "",
                 "Region", "Switzerland", "Language", "French", "Currency", "CHF");
@@ -162,7 +162,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J8_TME_SavesCountryAndApiKey_AndPreselectsTheCountrysDefaultCurrency()
+        public void TME_SavesCountryAndApiKey_AndPreselectsTheCountrysDefaultCurrency()
         {
             Saved("474B992C-02CA-47DE-9A40-0A74F69071CF", "TME", "IntervalValue", "60", "Country", "DE", "ApiKey", "tme-key");
             var row = Row("TME");
@@ -172,7 +172,7 @@ namespace CatalogManagement.Tests
         }
 
         [Fact]
-        public void J9_Odbc_ShowsTheUploadedFile_AndRewritesItsConnectionString()
+        public void Odbc_ShowsTheUploadedFile_AndRewritesItsConnectionString()
         {
             const string odbc = "19BBFF88-F993-46AB-BD78-21131C3859DE";
             var form = new MultipartFormDataContent { { new StringContent(odbc), "Guid" }, { new StringContent("Odbc"), "Hrid" }, { new StringContent("60"), "IntervalValue" } };
