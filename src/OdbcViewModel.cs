@@ -168,14 +168,14 @@ namespace CatalogManagement.ViewModel
         /// Only DatabaseLinks/ConnectionString changes, but the result is the parser's own output,
         /// so the text's original layout is not kept.
         /// </summary>
-        public string ReplaceConnectionStrings(string IniDataStr, string ConnectionString)
+        public string ReplaceConnectionStrings(string IniDataStr, string connectionString)
         {
             IniParser.Parser.IniDataParser parser = new IniParser.Parser.IniDataParser();
             parser.Configuration.CommentChar = '#';
 
             IniParser.Model.IniData parsedData = parser.Parse(IniDataStr);
 
-            parsedData["DatabaseLinks"]["ConnectionString"] = ConnectionString;
+            parsedData["DatabaseLinks"]["ConnectionString"] = connectionString;
 
             return parsedData.ToString();
         }
