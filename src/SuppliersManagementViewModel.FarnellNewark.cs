@@ -78,9 +78,7 @@ namespace CatalogManagement.ViewModel
         /// </summary>
         public virtual IEnumerable<FarnellNewarkRegion> GetRegions()
         {
-            var allReg = GetReg();
-            var reg = allReg.Where(r => r.VendorName == BrandName);
-            return reg;
+            return GetReg().Where(r => r.VendorName == BrandName);
         }
 
         protected List<FarnellNewarkRegion> GetReg()

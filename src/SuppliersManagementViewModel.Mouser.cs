@@ -101,9 +101,8 @@ namespace CatalogManagement.ViewModel
             var mos = getOptions();
             // Keyed by country only. Two locale codes for one country yield two distinct pairs
             // with the same key, and ToDictionary then throws.
-            var grp = mos.Select(opt => new { opt.LocaleCode, opt.Country }).Distinct().
+            return mos.Select(opt => new { opt.LocaleCode, opt.Country }).Distinct().
                 ToDictionary(g => g.Country, g => g.Country);
-            return grp;
         }
 
         public static Dictionary<string, string> GetCurrenciesForRegion(string Country)
@@ -111,18 +110,16 @@ namespace CatalogManagement.ViewModel
             var mos = getOptions();
             // Throws if one currency code appears with two different currency names for the same
             // country.
-            var grp = mos.Where(opt => opt.Country == Country).Select(opt => new {opt.CurrencyCode, opt.Currency}).Distinct().
+            return mos.Where(opt => opt.Country == Country).Select(opt => new {opt.CurrencyCode, opt.Currency}).Distinct().
                 ToDictionary(g => g.CurrencyCode, g => g.Currency);
-            return grp;
         }
 
         public static Dictionary<string, string> GetLanguagesForRegion(string Country)
         {
             var mos = getOptions();
             // Keyed by language name, so one name appearing with two language codes throws.
-            var grp = mos.Where(opt => opt.Country == Country).Select(opt => new { opt.LanguageCode, opt.Language }).Distinct().
+            return mos.Where(opt => opt.Country == Country).Select(opt => new { opt.LanguageCode, opt.Language }).Distinct().
                 ToDictionary(g => g.Language, g => g.Language);
-            return grp;
         }
     }
 }
