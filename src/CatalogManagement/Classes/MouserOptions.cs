@@ -12,13 +12,13 @@ namespace CatalogManagement.Classes
 
         public static MouserOptions FromString(string line)
         {
-            var f = line.Split(',');
-            if (f.Length != 6)
+            var fields = line.Split(',');
+            if (fields.Length != 6)
                 return null;
             return new MouserOptions
             {
-                LocaleCode = f[0].Trim(), Country = f[1].Trim(), CurrencyCode = f[2].Trim(),
-                Currency = f[3].Trim(), LanguageCode = f[4].Trim(), Language = f[5].Trim()
+                LocaleCode = fields[0].Trim(), Country = fields[1].Trim(), CurrencyCode = fields[2].Trim(),
+                Currency = fields[3].Trim(), LanguageCode = fields[4].Trim(), Language = fields[5].Trim()
             };
         }
     }
